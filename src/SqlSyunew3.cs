@@ -403,8 +403,7 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 SetEncBuf(SqlInt32 pos, SqlByte Data)
         {
-            // Unlike SetBuf, this does not reset LastError on success, so it keeps the status of
-            // the previous call.
+            LastError = 0;
             if ((pos > 7) || (pos < 0))
             {
                 LastError = -199;
