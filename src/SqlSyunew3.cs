@@ -111,14 +111,14 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 SetReadPassword(SqlString W_hkey, SqlString W_lkey, SqlString new_hkey, SqlString new_lkey, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.SetReadPassword(W_hkey.Value, W_lkey.Value, new_hkey.Value, new_lkey.Value, KeyPath.Value);
+            LastError = YtSoftKey.SetReadPassword(W_hkey.Value, W_lkey.Value, new_hkey.Value, new_lkey.Value, KeyPath.Value);
             return LastError;
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 SetWritePassword(SqlString W_hkey, SqlString W_lkey, SqlString new_hkey, SqlString new_lkey, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.SetWritePassword(W_hkey.Value, W_lkey.Value, new_hkey.Value, new_lkey.Value, KeyPath.Value);
+            LastError = YtSoftKey.SetWritePassword(W_hkey.Value, W_lkey.Value, new_hkey.Value, new_lkey.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -167,14 +167,14 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 sWrite(SqlInt32 InData, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.sWrite(InData.Value, KeyPath.Value);
+            LastError = YtSoftKey.sWrite(InData.Value, KeyPath.Value);
             return LastError;
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 sWrite_2(SqlInt32 InData, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.sWrite_2(InData.Value, KeyPath.Value);
+            LastError = YtSoftKey.sWrite_2(InData.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -187,7 +187,7 @@ namespace SQLSyunew3
         {
             // The result lands in the shared g_buf and is read afterwards with GetBuf, one byte
             // per call.
-            LastError = (SqlInt32)YtSoftKey.YReadEx(g_buf, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YReadEx(g_buf, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -201,7 +201,7 @@ namespace SQLSyunew3
             // Sized exactly len bytes; a negative len throws OverflowException here before the key
             // is touched. The buffer starts zero-filled and is returned even when the read fails.
             byte[] buffer = new byte[len.Value];
-            LastError = (SqlInt32)YtSoftKey.YReadEx(buffer, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YReadEx(buffer, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return new SqlBinary(buffer);
         }
 
@@ -212,7 +212,7 @@ namespace SQLSyunew3
                                             , SqlString KeyPath)//关键字 默认""
         {
             byte OneByte = 0;
-            LastError = (SqlInt32)YtSoftKey.YRead(ref OneByte, Address.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YRead(ref OneByte, Address.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return new SqlByte(OneByte);
         }
 
@@ -229,7 +229,7 @@ namespace SQLSyunew3
                 return new SqlByte(0);
             }
 
-            return (SqlByte)g_buf[pos.Value];
+            return g_buf[pos.Value];
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
@@ -241,7 +241,7 @@ namespace SQLSyunew3
         {
             // Writes len bytes taken from the shared g_buf, which has to be filled through SetBuf
             // first.
-            LastError = (SqlInt32)YtSoftKey.YWriteEx(g_buf, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YWriteEx(g_buf, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -254,7 +254,7 @@ namespace SQLSyunew3
                                         , SqlString KeyPath)//关键字 默认""
         {
             // Writes straight from the passed bytes and leaves g_buf untouched.
-            LastError = (SqlInt32)YtSoftKey.YWriteEx(bin, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YWriteEx(bin, Address.Value, len.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -265,7 +265,7 @@ namespace SQLSyunew3
                                         , SqlString LKey//低位key
                                         , SqlString KeyPath)//关键字 默认""
         {
-            LastError = (SqlInt32)YtSoftKey.YWrite(inData.Value, Address.Value, HKey.Value, LKey.Value, KeyPath.Value);
+            LastError = YtSoftKey.YWrite(inData.Value, Address.Value, HKey.Value, LKey.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -312,7 +312,7 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 SetCal_2(SqlString Key, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.SetCal_2(Key.Value, KeyPath.Value);
+            LastError = YtSoftKey.SetCal_2(Key.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -329,7 +329,7 @@ namespace SQLSyunew3
         {
             // Takes its input from g_Encbuf and overwrites g_Decbuf. Fill the input with SetEncBuf
             // before this call and read the result with GetEncBuf after it.
-            LastError = (SqlInt32)YtSoftKey.Cal(g_Encbuf, g_Decbuf, KeyPath.Value);
+            LastError = YtSoftKey.Cal(g_Encbuf, g_Decbuf, KeyPath.Value);
             return LastError;
         }
 
@@ -341,7 +341,7 @@ namespace SQLSyunew3
             // The result is always 8 bytes, matching g_Decbuf. The input is used as passed and its
             // length is not checked here.
             byte[] buffer = new byte[8];
-            LastError = (SqlInt32)YtSoftKey.Cal(bin, buffer, KeyPath.Value);
+            LastError = YtSoftKey.Cal(bin, buffer, KeyPath.Value);
             return new SqlBinary(buffer);
         }
 
@@ -349,7 +349,7 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 SetCal_New(SqlString Key, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.SetCal_New(Key.Value, KeyPath.Value);
+            LastError = YtSoftKey.SetCal_New(Key.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -357,14 +357,14 @@ namespace SQLSyunew3
         public static SqlString EncString_New(SqlString InString, SqlString KeyPath)
         {
             string OutString = "";
-            LastError = (SqlInt32)YtSoftKey.EncString_New(InString.Value, ref OutString, KeyPath.Value);
+            LastError = YtSoftKey.EncString_New(InString.Value, ref OutString, KeyPath.Value);
             return new SqlString(OutString);
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 Cal_New(SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.Cal_New(g_Encbuf, g_Decbuf, KeyPath.Value);
+            LastError = YtSoftKey.Cal_New(g_Encbuf, g_Decbuf, KeyPath.Value);
             return LastError;
         }
 
@@ -374,7 +374,7 @@ namespace SQLSyunew3
                                         , SqlString KeyPath)//关键字 默认""
         {
             byte[] buffer = new byte[8];
-            LastError = (SqlInt32)YtSoftKey.Cal_New(bin, buffer, KeyPath.Value);
+            LastError = YtSoftKey.Cal_New(bin, buffer, KeyPath.Value);
             return new SqlBinary(buffer);
         }
 
@@ -429,7 +429,7 @@ namespace SQLSyunew3
             }
 
             // Reads g_Decbuf, the output of Cal or Cal_New, not g_Encbuf, which SetEncBuf fills.
-            return (SqlByte)g_Decbuf[pos.Value];
+            return g_Decbuf[pos.Value];
         }
 
 
@@ -448,7 +448,7 @@ namespace SQLSyunew3
             string sPubKeyX = "";
             string sPubKeyY = "";
             string sSm2_UserName = "";
-            LastError = (SqlInt32)YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
+            LastError = YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
             return new SqlString(sPubKeyX);
         }
 
@@ -460,7 +460,7 @@ namespace SQLSyunew3
             string sSm2_UserName = "";
             // GetPubKeyX, GetPubKeyY and GetSm2UserName each fetch all three values from the key
             // and keep one, so reading all three means three round trips.
-            LastError = (SqlInt32)YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
+            LastError = YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
             return new SqlString(sPubKeyY);
         }
         /// <summary>
@@ -495,7 +495,7 @@ namespace SQLSyunew3
         {
             // Stores the new pair in the shared statics instead of returning it. The three
             // get_Gen* functions then hand it to any caller until the next generation.
-            LastError = (SqlInt32)YtSoftKey.YT_GenKeyPair(ref sPriKey, ref sPubKeyX, ref sPubKeyY, KeyPath.Value);
+            LastError = YtSoftKey.YT_GenKeyPair(ref sPriKey, ref sPubKeyX, ref sPubKeyY, KeyPath.Value);
             return LastError;
         }
 
@@ -504,7 +504,7 @@ namespace SQLSyunew3
         {
 
             string OutString = "";
-            LastError = (SqlInt32)YtSoftKey.SM2_EncString(InString.Value, ref OutString, KeyPath.Value);
+            LastError = YtSoftKey.SM2_EncString(InString.Value, ref OutString, KeyPath.Value);
             return new SqlString(OutString);
         }
 
@@ -512,21 +512,21 @@ namespace SQLSyunew3
         public static SqlString SM2_DecString(SqlString InString, SqlString Pin, SqlString KeyPath)
         {
             string OutString = "";
-            LastError = (SqlInt32)YtSoftKey.SM2_DecString(InString.Value, ref OutString, Pin.Value, KeyPath.Value);
+            LastError = YtSoftKey.SM2_DecString(InString.Value, ref OutString, Pin.Value, KeyPath.Value);
             return new SqlString(OutString);
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 YtSetPin(SqlString OldPin, SqlString NewPin, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.YtSetPin(OldPin.Value, NewPin.Value, KeyPath.Value);
+            LastError = YtSoftKey.YtSetPin(OldPin.Value, NewPin.Value, KeyPath.Value);
             return LastError;
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 Set_SM2_KeyPair(SqlString PriKey, SqlString PubKeyX, SqlString PubKeyY, SqlString sm2UserName, SqlString KeyPath)
         {
-            LastError = (SqlInt32)YtSoftKey.Set_SM2_KeyPair(PriKey.Value, PubKeyX.Value, PubKeyY.Value, sm2UserName.Value, KeyPath.Value);
+            LastError = YtSoftKey.Set_SM2_KeyPair(PriKey.Value, PubKeyX.Value, PubKeyY.Value, sm2UserName.Value, KeyPath.Value);
             return LastError;
         }
 
@@ -536,7 +536,7 @@ namespace SQLSyunew3
             string sPubKeyX = "";
             string sPubKeyY = "";
             string sSm2_UserName = "";
-            LastError = (SqlInt32)YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
+            LastError = YtSoftKey.Get_SM2_PubKey(ref sPubKeyX, ref sPubKeyY, ref sSm2_UserName, KeyPath.Value);
             return new SqlString(sSm2_UserName);
         }
 
