@@ -382,21 +382,17 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlString StrEnc(SqlString InString, SqlString Key)
         {
-            string EStr = "";
             // StrEnc returns the string, not a status, so LastError is cleared beforehand. A
             // failure here can only surface as an exception.
             LastError = 0;
-            EStr = YtSoftKey.StrEnc(InString.Value, Key.Value);
-            return new SqlString(EStr);
+            return new SqlString(YtSoftKey.StrEnc(InString.Value, Key.Value));
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlString StrDec(SqlString InString, SqlString Key)
         {
-            string EStr = "";
             LastError = 0;
-            EStr = YtSoftKey.StrDec(InString.Value, Key.Value);
-            return new SqlString(EStr);
+            return new SqlString(YtSoftKey.StrDec(InString.Value, Key.Value));
         }
 
         //设置加密缓冲区数据
