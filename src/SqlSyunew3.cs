@@ -143,17 +143,17 @@ namespace SQLSyunew3
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 sWriteEx(SqlInt32 InData, SqlString KeyPath)
         {
-            int OldData = 0;
-            LastError = YtSoftKey.sWriteEx(InData.Value, ref OldData, KeyPath.Value);
-            return new SqlInt32(OldData);
+            int OutData = 0;
+            LastError = YtSoftKey.sWriteEx(InData.Value, ref OutData, KeyPath.Value);
+            return new SqlInt32(OutData);
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
         public static SqlInt32 sWrite_2Ex(SqlInt32 InData, SqlString KeyPath)
         {
-            int OldData = 0;
-            LastError = YtSoftKey.sWrite_2Ex(InData.Value, ref OldData, KeyPath.Value);
-            return new SqlInt32(OldData);
+            int OutData = 0;
+            LastError = YtSoftKey.sWrite_2Ex(InData.Value, ref OutData, KeyPath.Value);
+            return new SqlInt32(OutData);
         }
 
         [Microsoft.SqlServer.Server.SqlFunction]
